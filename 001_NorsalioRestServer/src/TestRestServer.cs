@@ -1,0 +1,7 @@
+namespace Norsalio.RestServer
+{
+    class TestRestServer : RestServer
+    {
+        public TestRestServer() : base() { }
+    }
+}
