@@ -37,9 +37,9 @@ namespace Norsalio.AlertPorter
         {
             logger.Info("Installer stopping application...");
 
-            // Each running CalnoTor process is killed and awaited so that none still holds the
+            // Each running Norsalio.AlertPorter process is killed and awaited so that none still holds the
             // installed files when removal begins.
-            foreach (Process p in Process.GetProcessesByName("CalnoTor"))
+            foreach (Process p in Process.GetProcessesByName("Norsalio.AlertPorter"))
             {
                 p.Kill();
                 p.WaitForExit();
@@ -54,7 +54,7 @@ namespace Norsalio.AlertPorter
 
             // Same stop as before uninstall, so an upgrade never replaces files under a running
             // copy; WaitForExit keeps the install from starting until each copy is gone.
-            foreach (Process p in Process.GetProcessesByName("CalnoTor"))
+            foreach (Process p in Process.GetProcessesByName("Norsalio.AlertPorter"))
             {
                 p.Kill();
                 p.WaitForExit();
