@@ -7,7 +7,7 @@ using System.IO;
 
 namespace System.ServiceProcess
 {
-    public class ServiceController
+    internal class ServiceController
     {
         private readonly string lockFile;
 
