@@ -13,14 +13,19 @@ gui() { if [ -n "${DISPLAY:-}" ]; then "$@"; else xvfb-run -a -s "-screen 0 1280
 
 case "${1:-}" in
   test)
-    if ! command -v mono-service >/dev/null || ! command -v xvfb-run >/dev/null || ! command -v xmessage >/dev/null; then
-      apt-get update && DEBIAN_FRONTEND=noninteractive apt-get install -y mono-complete xvfb x11-utils libsqlite3-0 python3 openssl
+    for tool in mono-service xvfb-run xauth xmessage python3 openssl; do
+      command -v $tool >/dev/null || missing=1
+    done
+    ldconfig -p | grep -q libsqlite3.so.0 || missing=1
+    if [ -n "${missing:-}" ]; then
+      apt-get update && DEBIAN_FRONTEND=noninteractive apt-get install -y mono-complete xvfb xauth x11-utils libsqlite3-0 python3 openssl
     fi
     dotnet build "$ROOT/Norsalio.slnx"
     gui dotnet test "$ROOT/tests/Norsalio.Tests/Norsalio.Tests.csproj" ;;
   stubs)
     exec python3 "$ROOT/stubs/gcore_stub.py" --record "${2:-/tmp/gcore_record.jsonl}" ;;
   service)
+    if [ -e "$LOCK" ] && ! kill -0 "$(cat "$LOCK")" 2>/dev/null; then rm -f "$LOCK"; fi
     mono-service -l:"$LOCK" -d:"$(dirname "$NORSALIO_SERVICE_EXE")" "$NORSALIO_SERVICE_EXE" ;;
   stop-service)
     kill -TERM "$(cat "$LOCK")" ;;

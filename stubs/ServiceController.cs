@@ -1,7 +1,7 @@
 // Stand-in for the Windows service control manager's System.ServiceProcess.ServiceController, which
 // throws NotImplementedException under Mono. It drives the service run under mono-service as the
 // README's start command runs it: the status comes from the pid in the lock file, Start runs
-// mono-service on the exe named by NORSALIO_SERVICE_EXE, Stop sends SIGTERM so that OnStop runs.
+// mono-service on the exe named by NORSALIO_SERVICE_EXE (after removing a stale lock), Stop sends SIGTERM so that OnStop runs.
 using System.Diagnostics;
 using System.IO;
 
@@ -36,6 +36,8 @@ namespace System.ServiceProcess
             string exe = Environment.GetEnvironmentVariable("NORSALIO_SERVICE_EXE");
             if (string.IsNullOrEmpty(exe) || !File.Exists(exe))
                 throw new InvalidOperationException("NORSALIO_SERVICE_EXE does not name the service's exe.");
+            if (Pid == 0)
+                File.Delete(lockFile); // left by a service that ended without OnStop; mono-service would refuse to start
             Process.Start(new ProcessStartInfo("mono-service", $"-l:{lockFile} -d:{Path.GetDirectoryName(exe)} {exe}") { UseShellExecute = false }).WaitForExit();
         }
 
