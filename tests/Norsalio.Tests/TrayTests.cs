@@ -170,7 +170,7 @@ namespace Norsalio.Tests
         public void Start_HostsTheToastServer_WhichShowsThePostedToasts()
         {
             var config = new Configuration();
-            config.Set("ToastNotifyServerPort", "12322");
+            config.Set("ToastNotifyServerPort", StandIns.ToastPort.ToString());
             config.Save();
             var output = new StringBuilder();
             var tray = Process.Start(new ProcessStartInfo("mono", "Norsalio.AlertPorter.exe")
@@ -183,7 +183,7 @@ namespace Norsalio.Tests
             tray.BeginOutputReadLine();
             try
             {
-                StandIns.WaitForPort(12322);
+                StandIns.WaitForPort(StandIns.ToastPort);
                 new ToastClient().PostAsync("/v1/toast", "", JObject.FromObject(new Notification { Title = "From test", Content = "Hello" })).Wait();
                 Ui.PumpUntil(() => { lock (output) return output.ToString().Contains("Toast: From test | Hello"); });
                 lock (output) Assert.Contains("Toast: From test | Hello", output.ToString());
@@ -193,8 +193,6 @@ namespace Norsalio.Tests
                 tray.Kill();
                 tray.WaitForExit();
                 MainForm.StopService();
-                config.Set("ToastNotifyServerPort", StandIns.ToastPort.ToString());
-                config.Save();
             }
         }
     }
