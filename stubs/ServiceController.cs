@@ -1,7 +1,8 @@
 // Stand-in for the Windows service control manager's System.ServiceProcess.ServiceController, which
 // throws NotImplementedException under Mono. It drives the service run under mono-service as the
 // README's start command runs it: the status comes from the pid in the lock file, Start runs
-// mono-service on the exe named by NORSALIO_SERVICE_EXE (after removing a stale lock), Stop sends SIGTERM so that OnStop runs.
+// mono-service on the exe named by NORSALIO_SERVICE_EXE (after removing a stale lock), Stop sends
+// SIGTERM so that OnStop runs.
 using System.Diagnostics;
 using System.IO;
 
