@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace Microsoft.Toolkit.Uwp.Notifications
 {
-    public enum ToastGenericAppLogoCrop { Default, None, Circle }
+    public enum ToastGenericAppLogoCrop { Default, Circle }
 
     public class ToastContentBuilder
     {

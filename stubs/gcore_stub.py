@@ -4,13 +4,14 @@
 G-Core (HTTPS, basic authentication on every request): GET /api/1/Media/PLC/Events pages the event
 types of gcore_events.json; the event, action and image-feed calls are each recorded as one JSON
 line in --record and answered 200. Vaidio (HTTPS, --vaidio-port): GET /ainvr/<path> serves the files
-under --ainvr. Both use a self-signed certificate made with openssl at start. Loopback only.
+under stubs/ainvr. Both use a self-signed certificate made with openssl at start. Loopback only.
 """
 import argparse, base64, json, os, ssl, subprocess, tempfile, threading
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from urllib.parse import urlsplit, parse_qs
 
 HERE = os.path.dirname(os.path.abspath(__file__))
+USER, PASSWORD, AINVR = "sysadmin", "masterkey", os.path.join(HERE, "ainvr")
 
 
 class GCoreHandler(BaseHTTPRequestHandler):
@@ -23,7 +24,7 @@ class GCoreHandler(BaseHTTPRequestHandler):
         self.wfile.write(data)
 
     def authorized(self):
-        expected = base64.b64encode(f"{args.user}:{args.password}".encode()).decode()
+        expected = base64.b64encode(f"{USER}:{PASSWORD}".encode()).decode()
         if self.headers.get("Authorization") == "Basic " + expected:
             return True
         self.answer(401, {"message": "Unauthorized"})
@@ -64,8 +65,8 @@ class GCoreHandler(BaseHTTPRequestHandler):
 class VaidioHandler(BaseHTTPRequestHandler):
     def do_GET(self):
         path = urlsplit(self.path).path
-        file = os.path.realpath(os.path.join(args.ainvr, path[len("/ainvr/"):]))
-        if not path.startswith("/ainvr/") or not file.startswith(os.path.realpath(args.ainvr)) or not os.path.isfile(file):
+        file = os.path.join(AINVR, path[len("/ainvr/"):])
+        if not path.startswith("/ainvr/") or not os.path.isfile(file):
             self.send_error(404)
             return
         with open(file, "rb") as f:
@@ -85,11 +86,8 @@ def serve(handler, port, context):
 if __name__ == "__main__":
     parser = argparse.ArgumentParser()
     parser.add_argument("--port", type=int, default=13333)
-    parser.add_argument("--user", default="sysadmin")
-    parser.add_argument("--password", default="masterkey")
     parser.add_argument("--record", default="gcore_record.jsonl")
     parser.add_argument("--vaidio-port", type=int, default=8443)
-    parser.add_argument("--ainvr", default=os.path.join(HERE, "ainvr"))
     args = parser.parse_args()
     lock = threading.Lock()
     certdir = tempfile.mkdtemp()

@@ -15,8 +15,7 @@ namespace Norsalio.ToastNotification
         {
             string scheme = config.GetBoolean("ToastNotifyUseSSL", false) ? "https" : "http";
             string uri = $"{scheme}://localhost:{config.GetInt("ToastNotifyServerPort", 0)}{url}" + (string.IsNullOrEmpty(parameters) ? "" : "?" + parameters);
-            var response = await httpClient.PostAsync(uri, new StringContent(body.ToString(), Encoding.UTF8, "application/json")).ConfigureAwait(false);
-            response.EnsureSuccessStatusCode();
+            await httpClient.PostAsync(uri, new StringContent(body.ToString(), Encoding.UTF8, "application/json")).ConfigureAwait(false);
         }
     }
 }
