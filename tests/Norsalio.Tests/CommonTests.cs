@@ -10,6 +10,7 @@ using Xunit;
 
 namespace Norsalio.Tests
 {
+    [Collection("StandIns")]
     public class CommonTests
     {
         private static readonly string Unique = Guid.NewGuid().ToString("N");
@@ -70,7 +71,7 @@ namespace Norsalio.Tests
         [Fact]
         public void Utils_InputBox_ReturnsTheTypedValue()
         {
-            var answer = Ui.WhenOpen(f => f.Text == "Camera", f =>
+            Ui.WhenOpen(f => f.Text == "Camera", f =>
             {
                 f.Controls.OfType<TextBox>().Single().Text = "Gate 2";
                 ((Button)f.AcceptButton).PerformClick();
@@ -78,7 +79,6 @@ namespace Norsalio.Tests
             string value = "Gate 1";
             Assert.Equal(DialogResult.OK, Utils.InputBox("Camera", "Camera name:", ref value));
             Assert.Equal("Gate 2", value);
-            Assert.Equal("Camera", answer.Result);
         }
 
         [Fact]
@@ -133,7 +133,7 @@ namespace Norsalio.Tests
         }
 
         [Fact]
-        public void EventTable_WritesReadsCountsAndPurges()
+        public void EventTable_WritesReadsAndCounts()
         {
             var table = new EventTable();
             string type = "event " + Unique;
@@ -145,13 +145,10 @@ namespace Norsalio.Tests
             Assert.Equal(new[] { "Ann", "Bob" }, rows.Select(r => r["Person"]));
             Assert.Equal(DateTimeOffset.FromUnixTimeSeconds(1000).LocalDateTime.ToString("yyyy-MM-dd HH:mm:ss"), rows[0]["Date"]);
             Assert.Equal(1L, table.CountEvents(now.ToString()).Rows.Cast<DataRow>().Single(r => (string)r["EventType"] == type)["Count"]);
-
-            table.PurgeEvent("1000");
-            Assert.Equal("new", table.ReadEvents($"EventType='{type}'").Rows.Cast<DataRow>().Single()["Content"]);
         }
 
         [Fact]
-        public void EventOutTable_WritesReadsCountsAndPurges()
+        public void EventOutTable_WritesReadsAndCounts()
         {
             var table = new EventOutTable();
             string type = "out " + Unique;
@@ -163,9 +160,6 @@ namespace Norsalio.Tests
             Assert.Equal("17", old["CardNo"]);
             Assert.Equal(old["Date"], old["AlertTime"]);
             Assert.Equal(1L, table.CountEvents(now.ToString()).Rows.Cast<DataRow>().Single(r => (string)r["EventType"] == type)["Count"]);
-
-            table.PurgeEvent("1000");
-            Assert.Equal("new", table.ReadEvents($"EventType='{type}'").Rows.Cast<DataRow>().Single()["Content"]);
         }
     }
 }

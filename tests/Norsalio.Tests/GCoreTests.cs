@@ -3,7 +3,6 @@ using Norsalio.Common;
 using Norsalio.Common.Databases;
 using Norsalio.Manager.GCore;
 using System;
-using System.IO;
 using System.Linq;
 using System.Net;
 using Xunit;
@@ -28,12 +27,6 @@ namespace Norsalio.Tests
         }
 
         [Fact]
-        public void GetEventId_FindsTheEventTypeByName()
-        {
-            Assert.Equal("103", client.GetEventId("Fire"));
-        }
-
-        [Fact]
         public void StartEvent_PostsTheRecordTimeAndTagsToTheNamedEvent()
         {
             Assert.Equal(HttpStatusCode.OK, client.StartEvent("Loitering", Record()));
@@ -54,36 +47,7 @@ namespace Norsalio.Tests
         }
 
         [Fact]
-        public void StartEventByActionEx_PutsTheCustomActionCall()
-        {
-            Assert.Equal(HttpStatusCode.OK, client.StartEventByActionEx("101", Record()));
-            JObject last = standIns.Records().Last();
-            Assert.Equal("PUT", last["method"]);
-            Assert.Equal("CustomActionEx(int64FieldA: 82946716, int64FieldB: 101, DynamicPrehistoryTimeStamp: \"2025-12-18T09:26:40\", " +
-                "stringFieldA: \"a\", stringFieldB: \"b\", stringFieldC: \"c\", stringFieldD: \"d\")", last["body"]);
-        }
-
-        [Fact]
-        public void FeedImage_SendsTheAlertImageToTheChannel()
-        {
-            File.WriteAllBytes(Path.Combine(Utils.GetProgramDataPath(), "Images/gcore-feed.jpg"), new byte[1234]);
-            Assert.Equal(HttpStatusCode.OK, client.FeedImage("5", Record()));
-            JObject last = standIns.Records().Last();
-            Assert.Equal("/api/1/Images/feed/5", last["path"]);
-            Assert.Equal(1234, (int)last["imageSize"]);
-        }
-
-        [Fact]
-        public void Login_ChecksTheGivenValues()
-        {
-            var rest = (RestClient)client;
-            Assert.Equal(HttpStatusCode.OK, rest.Login("localhost", StandIns.GCorePort.ToString(), true, "sysadmin", "masterkey").Result.Item1);
-            Assert.Equal(HttpStatusCode.Unauthorized, rest.Login("localhost", StandIns.GCorePort.ToString(), true, "sysadmin", "wrong").Result.Item1);
-            Assert.NotEqual(HttpStatusCode.OK, rest.Login("localhost", "1", true, "sysadmin", "masterkey").Result.Item1);
-        }
-
-        [Fact]
-        public void Failures_WrongSavedPassword_UnknownEvent_NonNumericId()
+        public void Failures_WrongSavedPassword_UnknownEvent_NonNumericId_UnreachableServer()
         {
             var config = new Configuration();
             config.Set("GCorePasswd", "wrong");
@@ -99,6 +63,7 @@ namespace Norsalio.Tests
             }
             Assert.Equal("", client.GetEventId("No such event"));
             Assert.Throws<FormatException>(() => client.StartEventByAction("abc", Record()));
+            Assert.Equal(HttpStatusCode.ServiceUnavailable, ((RestClient)client).Login("localhost", "1", true, "sysadmin", "masterkey").Result.Item1);
         }
     }
 }

@@ -9,6 +9,7 @@ using Xunit;
 
 namespace Norsalio.Tests
 {
+    [Collection("StandIns")]
     public class RestServerTests
     {
         [Fact]
@@ -41,10 +42,8 @@ namespace Norsalio.Tests
             using (var form = new RestServerFormSettings())
             {
                 form.Show();
-                var port = (NumericUpDown)form.Controls["numListenPort"];
-                decimal saved = port.Value;
                 ((TextBox)form.Controls["txtBox_HostName"]).Text = "127.0.0.1";
-                port.Value = 12341;
+                ((NumericUpDown)form.Controls["numListenPort"]).Value = 12341;
                 ((Button)form.Controls["btn_OK"]).PerformClick();
                 Assert.Equal(DialogResult.OK, form.DialogResult);
 
@@ -58,9 +57,6 @@ namespace Norsalio.Tests
                 finally
                 {
                     server.Stop();
-                    ((TextBox)form.Controls["txtBox_HostName"]).Text = "0.0.0.0";
-                    port.Value = saved;
-                    ((Button)form.Controls["btn_OK"]).PerformClick();
                 }
             }
         }

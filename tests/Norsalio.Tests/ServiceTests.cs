@@ -1,5 +1,4 @@
 using Newtonsoft.Json.Linq;
-using Norsalio.AlertPorterService;
 using Norsalio.Common;
 using Norsalio.Common.Databases;
 using System;
@@ -96,23 +95,34 @@ namespace Norsalio.Tests
         }
 
         [Fact]
-        public void DoEventPurge_RemovesRowsAndImagesPastRetention_KeepsNewerOnes()
+        public void PurgeTimer_OnceADay_RemovesRowsAndImagesPastRetention_KeepsNewerOnes()
         {
-            var table = new EventTable();
+            var config = new Configuration();
+            config.Set("AlertPorterRetentionDays", "30");
+            config.Set("AlertPorterLastPurged", "0");
+            config.Save();
             long now = DateTimeOffset.Now.ToUnixTimeSeconds();
-            foreach (var (age, file) in new[] { (40, "purge-old.jpg"), (1, "purge-new.jpg") })
+            Action<int, string> write = (age, file) =>
             {
                 File.WriteAllBytes(Path.Combine(Utils.GetProgramDataPath(), "Images/" + file), new byte[10]);
-                table.WriteEvent(new EventRecord { Timestamp = now - age * 86400, EventType = name, Content = file, Metadata = new JObject { { "imgUrl", "https://127.0.0.1/ainvr/" + file } } });
-            }
+                new EventTable().WriteEvent(new EventRecord { Timestamp = now - age * 86400, EventType = name, Content = file, Metadata = new JObject { { "imgUrl", "https://127.0.0.1/ainvr/" + file } } });
+            };
+            Action tick = () => typeof(AlertPorterService.AlertPorterService).GetMethod("PurgeTimer", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, new object[] { null, EventArgs.Empty });
+            write(40, "purge-old.jpg");
+            write(1, "purge-new.jpg");
             new EventOutTable().WriteEvent(new EventOutRecord { Timestamp = now - 40 * 86400, EventType = name, Content = "out" });
 
-            VaidioAlertReceiver.DoEventPurge(30);
-
+            tick();
             Assert.Equal("purge-new.jpg", StoredRows().Single()["Content"]);
             Assert.False(File.Exists(Path.Combine(Utils.GetProgramDataPath(), "Images/purge-old.jpg")));
             Assert.True(File.Exists(Path.Combine(Utils.GetProgramDataPath(), "Images/purge-new.jpg")));
             Assert.Empty(new EventOutTable().ReadEvents($"EventType='{name}'").Rows);
+            Assert.True(config.GetLong("AlertPorterLastPurged") >= now);
+
+            write(40, "purge-late.jpg");
+            tick();
+            Assert.Equal(2, StoredRows().Length);
+            Assert.True(File.Exists(Path.Combine(Utils.GetProgramDataPath(), "Images/purge-late.jpg")));
         }
     }
 }

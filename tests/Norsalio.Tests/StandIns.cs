@@ -5,6 +5,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
+using System.Reflection;
+using System.ServiceProcess;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -13,8 +15,10 @@ using Xunit;
 namespace Norsalio.Tests
 {
     /// <summary>
-    /// Starts the G-Core/Vaidio stand-in and the tray program's toast server (as 005 Program.cs hosts
-    /// it), and points the saved settings at them. Both are stopped at the end.
+    /// Puts the user's ProgramData folders (settings, database, images) aside and stops the service
+    /// for the run; starts the G-Core/Vaidio stand-in and the tray program's toast server (as 005
+    /// Program.cs hosts it), and points the saved settings at them. At the end both are stopped,
+    /// the folders put back and the service started again if it was running.
     /// </summary>
     public class StandIns : IDisposable
     {
@@ -22,11 +26,22 @@ namespace Norsalio.Tests
         public static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
         public readonly string RecordFile = Path.GetTempFileName();
         public readonly StringWriter Toasts = new StringWriter();
+        private static readonly string DataRoot = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Norsalio");
+        private static readonly string Saved = DataRoot + ".saved-by-tests";
+        private readonly ServiceController service = new ServiceController("Norsalio AlertPorter Service");
+        private readonly bool serviceWasRunning;
         private readonly Process stub;
         private readonly RestServer.RestServer toastServer = new RestServer.RestServer();
 
         public StandIns()
         {
+            serviceWasRunning = service.Status == ServiceControllerStatus.Running;
+            StopService();
+            Directory.CreateDirectory(DataRoot);
+            Directory.Move(DataRoot, Saved);
+            Directory.CreateDirectory(DataRoot + "/AlertPorter/Images");
+            Directory.CreateDirectory(DataRoot + "/RestServer");
+
             var config = new Configuration();
             config.Set("GCoreHost", "localhost");
             config.Set("GCorePort", GCorePort.ToString());
@@ -47,6 +62,15 @@ namespace Norsalio.Tests
                 "Norsalio.ToastNotification.IToastService, Norsalio.ToastNotification");
         }
 
+        private void StopService()
+        {
+            if (service.Status == ServiceControllerStatus.Running)
+            {
+                service.Stop();
+                service.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromMinutes(1));
+            }
+        }
+
         public static void WaitForPort(int port, bool open = true)
         {
             for (int i = 0; i < 100; i++)
@@ -55,7 +79,7 @@ namespace Norsalio.Tests
                 catch (SocketException) { if (!open) return; }
                 Thread.Sleep(200);
             }
-            throw new TimeoutException($"port {port} still {(open ? "closed" : "open")}");
+            throw new System.TimeoutException($"port {port} still {(open ? "closed" : "open")}");
         }
 
         public JObject[] Records()
@@ -69,6 +93,11 @@ namespace Norsalio.Tests
             stub.Kill();
             stub.WaitForExit();
             File.Delete(RecordFile);
+            StopService();
+            Directory.Delete(DataRoot, true);
+            Directory.Move(Saved, DataRoot);
+            if (serviceWasRunning)
+                service.Start();
         }
     }
 
@@ -79,9 +108,9 @@ namespace Norsalio.Tests
     {
         /// <summary>
         /// Waits for an open form that match accepts, runs act on it on its own thread and returns
-        /// its title (a message box's caption).
+        /// the form.
         /// </summary>
-        public static Task<string> WhenOpen(Func<Form, bool> match, Action<Form> act)
+        public static Task<Form> WhenOpen(Func<Form, bool> match, Action<Form> act)
         {
             return Task.Run(() =>
             {
@@ -93,7 +122,7 @@ namespace Norsalio.Tests
                     if (form != null)
                     {
                         form.BeginInvoke(new Action(() => act(form)));
-                        return form.Text;
+                        return form;
                     }
                     Thread.Sleep(100);
                 }
@@ -101,9 +130,11 @@ namespace Norsalio.Tests
             });
         }
 
+        /// <summary>Closes the next message box and returns its text.</summary>
         public static Task<string> CloseMessageBox()
         {
-            return WhenOpen(f => f.GetType().Name == "MessageBoxForm", f => f.Close());
+            return WhenOpen(f => f.GetType().Name == "MessageBoxForm", f => f.Close()).ContinueWith(box =>
+                (string)box.Result?.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box.Result), TaskScheduler.Default);
         }
 
         /// <summary>Pumps this thread's messages until done or 60 seconds have passed.</summary>

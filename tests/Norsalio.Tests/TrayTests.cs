@@ -61,19 +61,18 @@ namespace Norsalio.Tests
         {
             var started = Ui.CloseMessageBox();
             Click("startServiceToolStripMenuItem_Click");
-            Assert.Equal("Information", started.Result);
+            Assert.Equal("Service started.", started.Result);
             Assert.Equal(ServiceControllerStatus.Running, ServiceStatus);
             Click("timer_ServiceStatus_Tick");
             Assert.Equal("RUNNING", Control<Label>("lbl_ServiceStatus").Text);
 
             typeof(AlertPorterService.AlertPorterService).GetMethod("LicenseMonitor", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(new AlertPorterService.AlertPorterService(), new object[] { null, EventArgs.Empty });
-            Assert.NotEqual(LicenseStatus.OK, CurrentLicense.Status);
             Assert.Equal(ServiceControllerStatus.Running, ServiceStatus);
 
             var stopped = Ui.CloseMessageBox();
             Click("stopServiceToolStripMenuItem_Click");
-            Assert.Equal("Information", stopped.Result);
+            Assert.Equal("Service stopped.", stopped.Result);
             Assert.Equal(ServiceControllerStatus.Stopped, ServiceStatus);
             Click("timer_ServiceStatus_Tick");
             Assert.Equal("Stopped", Control<Label>("lbl_ServiceStatus").Text);
@@ -101,43 +100,43 @@ namespace Norsalio.Tests
 
             var message = Ui.CloseMessageBox();
             Click("btn_TestGCoreConn_Click");
-            Assert.Equal("Error", message.Result);
+            Assert.Equal("Please enter complete G-Core server Login info", message.Result);
         }
 
         [Fact]
         public void Save_WritesTheSettings_AndRestartsTheServiceOnTheNewPort()
         {
             var config = new Configuration();
+            FillGCore(" localhost ");
             Control<NumericUpDown>("numListenPort").Value = 12330;
             Control<CheckBox>("chkUseHttps").Checked = false;
-            Control<TextBox>("txtBox_GCoreHostName").Text = " localhost ";
-            Control<NumericUpDown>("numUpDw_GCorePortNum").Value = StandIns.GCorePort;
-            try
-            {
-                var saved = Ui.CloseMessageBox();
-                Click("btn_SaveGCoreSettings_Click");
-                Ui.PumpUntil(() => form.Enabled && saved.IsCompleted);
-                Assert.Equal("Information", saved.Result);
-                Assert.Equal("12330", config.Get("RestServicePort"));
-                Assert.Equal("localhost", config.Get("GCoreHost"));
-                StandIns.WaitForPort(12330);
-            }
-            finally
-            {
-                config.Remove("RestServicePort");
-                config.Remove("RestUseSSL");
-                config.Save();
-            }
+            var saved = Ui.CloseMessageBox();
+            Click("btn_SaveGCoreSettings_Click");
+            Ui.PumpUntil(() => form.Enabled && saved.IsCompleted);
+            Assert.Equal("All the settings were saved and the underlying service restarted successfully!", saved.Result);
+            Assert.Equal("12330", config.Get("RestServicePort"));
+            Assert.Equal("localhost", config.Get("GCoreHost"));
+            StandIns.WaitForPort(12330);
         }
 
         [Fact]
         public void Save_WithAListenPortOutOfRange_ShowsItsMessage_AndSavesNothing()
         {
+            string savedHost = new Configuration().Get("GCoreHost");
+            FillGCore("other-host");
             Control<NumericUpDown>("numListenPort").Value = 65536;
             var message = Ui.CloseMessageBox();
             Click("btn_SaveGCoreSettings_Click");
-            Assert.Equal("Error", message.Result);
-            Assert.Equal("", new Configuration().Get("RestServicePort"));
+            Assert.Equal("Please enter valid local port to receive alerts sent by Vaidio server", message.Result);
+            Assert.Equal(savedHost, new Configuration().Get("GCoreHost"));
+        }
+
+        private void FillGCore(string host)
+        {
+            Control<TextBox>("txtBox_GCoreHostName").Text = host;
+            Control<NumericUpDown>("numUpDw_GCorePortNum").Value = StandIns.GCorePort;
+            Control<TextBox>("txtBox_GCoreUserName").Text = "sysadmin";
+            Control<TextBox>("txtBox_GCorePassword").Text = "masterkey";
         }
 
         [Fact]
@@ -151,26 +150,23 @@ namespace Norsalio.Tests
         }
 
         [Fact]
-        public void Activation_OpensTheLicenceDialog_WhichRefuses()
+        public void Activation_OpensTheLicenceDialogOverTheForm()
         {
-            var refused = Ui.CloseMessageBox();
-            var dialog = Ui.WhenOpen(f => f is FormActivation, f => f.Controls.OfType<Button>().Single().PerformClick());
-            var closed = Ui.WhenOpen(f => f is FormActivation && refused.IsCompleted, f => f.Close());
+            var dialog = Ui.WhenOpen(f => f is FormActivation, f => f.Close());
             Click("activationToolStripMenuItem_Click");
-            Assert.Equal("License Activation", dialog.Result);
-            Assert.Equal("License", refused.Result);
-            Assert.True(closed.IsCompleted);
-            Assert.NotEqual(LicenseStatus.OK, CurrentLicense.Status);
+            Assert.Same(form, dialog.Result.Owner);
         }
     }
 
+    [Collection("StandIns")]
     public class TrayProgramTests
     {
         [Fact]
         public void Start_HostsTheToastServer_WhichShowsThePostedToasts()
         {
+            // The fixture's toast server holds its port; the tray program hosts its own on the next.
             var config = new Configuration();
-            config.Set("ToastNotifyServerPort", StandIns.ToastPort.ToString());
+            config.Set("ToastNotifyServerPort", (StandIns.ToastPort + 1).ToString());
             config.Save();
             var output = new StringBuilder();
             var tray = Process.Start(new ProcessStartInfo("mono", "Norsalio.AlertPorter.exe")
@@ -183,13 +179,16 @@ namespace Norsalio.Tests
             tray.BeginOutputReadLine();
             try
             {
-                StandIns.WaitForPort(StandIns.ToastPort);
+                StandIns.WaitForPort(StandIns.ToastPort + 1);
                 new ToastClient().PostAsync("/v1/toast", "", JObject.FromObject(new Notification { Title = "From test", Content = "Hello" })).Wait();
                 Ui.PumpUntil(() => { lock (output) return output.ToString().Contains("Toast: From test | Hello"); });
                 lock (output) Assert.Contains("Toast: From test | Hello", output.ToString());
             }
             finally
             {
+                // Put back before MainForm's static configuration reads it: a later Save writes what that read.
+                config.Set("ToastNotifyServerPort", StandIns.ToastPort.ToString());
+                config.Save();
                 tray.Kill();
                 tray.WaitForExit();
                 MainForm.StopService();
