@@ -62,6 +62,8 @@ namespace Norsalio.Tests
                 "Norsalio.ToastNotification.IToastService, Norsalio.ToastNotification");
         }
 
+        // Not MainForm.StopService: MainForm's static configuration would read the user's settings
+        // before they are put aside, and its Save writes back what it read.
         private void StopService()
         {
             if (service.Status == ServiceControllerStatus.Running)
