@@ -89,9 +89,10 @@ namespace Norsalio.Manager.GCore
 
         public HttpStatusCode StartEvent(string EventName, EventRecord eventRecord)
         {
-            // Makes two blocking requests, a lookup and then a post. An empty id from the lookup
-            // is still posted.
-            return StartEventById(GetEventId(EventName), eventRecord);
+            // Makes two blocking requests, a lookup and then a post. An event name that the lookup
+            // does not find is answered NotFound without a post.
+            string EventId = GetEventId(EventName);
+            return EventId == "" ? HttpStatusCode.NotFound : StartEventById(EventId, eventRecord);
         }
 
         public HttpStatusCode StartEventByAction(string gEventId, EventRecord eventRecord)
@@ -130,17 +131,18 @@ namespace Norsalio.Manager.GCore
             var formatdate = "yyyy'-'MM'-'dd'T'HH':'mm':'ss";
             DateTime dtStartTime = DateTimeOffset.FromUnixTimeSeconds(eventRecord.Timestamp).DateTime;
 
-            // The body is one JSON string literal holding the call text. Each \\\" becomes \"
-            // inside that literal, so tagA "x" is sent as stringFieldA: \"x\".
-            string strContent = "\"CustomActionEx(";
+            // The body is one JSON string literal holding the call text, in which each string
+            // argument is a quoted literal with its quotes and backslashes escaped, so tagA "x" is
+            // sent as stringFieldA: \"x\".
+            string strContent = "CustomActionEx(";
             strContent += $"int64FieldA: 82946716";
             strContent += $", int64FieldB: {long.Parse(gEventId)}";
-            strContent += $", DynamicPrehistoryTimeStamp: \\\"{dtStartTime.ToString(formatdate)}\\\"";
-            strContent += $", stringFieldA: \\\"{eventRecord.Metadata["tagA"]}\\\"";
-            strContent += $", stringFieldB: \\\"{eventRecord.Metadata["tagB"]}\\\"";
-            strContent += $", stringFieldC: \\\"{eventRecord.Metadata["tagC"]}\\\"";
-            strContent += $", stringFieldD: \\\"{eventRecord.Metadata["tagD"]}\\\"";
-            strContent += $")\"";
+            strContent += $", DynamicPrehistoryTimeStamp: \"{dtStartTime.ToString(formatdate)}\"";
+            strContent += $", stringFieldA: {JsonConvert.ToString($"{eventRecord.Metadata["tagA"]}")}";
+            strContent += $", stringFieldB: {JsonConvert.ToString($"{eventRecord.Metadata["tagB"]}")}";
+            strContent += $", stringFieldC: {JsonConvert.ToString($"{eventRecord.Metadata["tagC"]}")}";
+            strContent += $", stringFieldD: {JsonConvert.ToString($"{eventRecord.Metadata["tagD"]}")}";
+            strContent = JsonConvert.ToString(strContent + ")");
 
             Task.Run(async () =>
             {

@@ -36,7 +36,7 @@ namespace Norsalio.Tests
         private (HttpStatusCode, string) PostAlert(string cn, string t, string gEventId)
         {
             string url = $"http://127.0.0.1:{port}/v1/alerts/{name}?cn={Uri.EscapeDataString(cn)}&t={t}&altImgUrl=alerts/alert1.jpg" +
-                $"&httpsPort={StandIns.VaidioPort}&httpsHost=127.0.0.1&gEventId={gEventId}&gFeedChannel=7&tagA=a&tagB=b&tagC=c&tagD=d";
+                $"&httpsPort={StandIns.VaidioPort}&httpsHost=127.0.0.1&gEventId={gEventId}&gFeedChannel=7&tagA={Uri.EscapeDataString("say \"hi\" C:\\x")}&tagB=b&tagC=c&tagD=d";
             using (var client = new HttpClient())
             {
                 var response = client.PostAsync(url, new StringContent("Person at gate", Encoding.UTF8, "text/plain")).Result;
@@ -67,7 +67,7 @@ namespace Norsalio.Tests
             JObject[] records = standIns.Records().Reverse().Take(2).ToArray();
             Assert.Equal("/api/1/Images/feed/7", records[1]["path"]);
             Assert.Equal(new FileInfo(image).Length, (long)records[1]["imageSize"]);
-            Assert.Contains("int64FieldB: 101, DynamicPrehistoryTimeStamp: \"2025-12-18T09:26:40\"", (string)records[0]["body"]);
+            Assert.Contains("int64FieldB: 101, DynamicPrehistoryTimeStamp: \"2025-12-18T09:26:40\", stringFieldA: \"say \\\"hi\\\" C:\\\\x\", stringFieldB: \"b\"", (string)records[0]["body"]);
 
             Assert.Contains($"Toast: {name} | Person at gate | logo: {AppDomain.CurrentDomain.BaseDirectory}", standIns.Toasts.ToString());
             Assert.Contains("Images/alert1.jpg", standIns.Toasts.ToString().Split('\n').Last(l => l.Contains(name)));
