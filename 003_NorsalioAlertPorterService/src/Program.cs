@@ -301,9 +301,9 @@ namespace Norsalio.AlertPorterService
         
         public static bool bToastNotificationEnabled = false;
         private static readonly Norsalio.ToastNotification.ToastClient toastClient = new ToastNotification.ToastClient();
-        private static EventTable eventTable;
-        private static EventOutTable eventOutTable;
-        private static WebClient webClient;
+        private EventTable eventTable;
+        private EventOutTable eventOutTable;
+        private WebClient webClient;
         private static Norsalio.Manager.GCore.GCoreClient gcoreClient = new Norsalio.Manager.GCore.GCoreClient();
 
 
@@ -382,32 +382,56 @@ namespace Norsalio.AlertPorterService
             EventRecord record = ParseAlertRequest(name, cn, t, gEventId, altImgUrl, hostHttpsAddr, hostHttpsPort, body, tagA, tagB, tagC, tagD);
 
             // Record event into DB
+            bool bSucceeded = true;
             try
             {
                 eventTable.WriteEvent(record);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                logger.Error("Failed to record the event: " + e.Message);
+                bSucceeded = false;
             }
 
             // Download the alert image first.
-            DownloadFile(record);
+            try
+            {
+                DownloadFile(record);
+            }
+            catch (Exception e)
+            {
+                logger.Error("Failed to download image: " + e.Message);
+            }
 
             // Send G-Core events
             try
             {
                 var bResult = gcoreClient.FeedImage(gFeedChannel, record);
+                if (bResult != HttpStatusCode.OK)
+                {
+                    logger.Error($"G-Core image feed answered {bResult}.");
+                    bSucceeded = false;
+                }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                logger.Error("Failed to feed the image to G-Core: " + e.Message);
+                bSucceeded = false;
             }
             
             try
             {
                 var bResult = gcoreClient.StartEventByActionEx(gEventId, record);
+                if (bResult != HttpStatusCode.OK)
+                {
+                    logger.Error($"G-Core event start answered {bResult}.");
+                    bSucceeded = false;
+                }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                logger.Error("Failed to start the G-Core event: " + e.Message);
+                bSucceeded = false;
             }
 
             try
@@ -419,7 +443,7 @@ namespace Norsalio.AlertPorterService
             {
             }
 
-            return new ResponseBody { Result = true, Message = "Succeeded." };
+            return new ResponseBody { Result = bSucceeded, Message = bSucceeded ? "Succeeded." : "Failed." };
         }
 
 
