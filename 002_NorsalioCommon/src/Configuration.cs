@@ -16,6 +16,8 @@ namespace Norsalio.Common
         internal KeyValueConfigurationCollection CustomeSettings;
         internal SettingElementCollection AssemblySettings;
         internal Assembly CallingAssembly;
+        // Set, SetEnc and Remove make changes that only Save writes; until then Get does not reload.
+        private bool bModified = false;
 
         private readonly Logger logger = new Logger("Config");
 
@@ -62,12 +64,14 @@ namespace Norsalio.Common
         {
             // Save change.
             CustomConfigFile.Save(ConfigurationSaveMode.Modified);
+            bModified = false;
             // Reload the changed settings.
             ConfigurationManager.RefreshSection(CustomConfigFile.AppSettings.SectionInformation.Name);
         }
 
         public void Set(string key, string value)
         {
+            bModified = true;
             // modified
             if (CustomeSettings != null & CustomeSettings[key] != null)
             {
@@ -86,6 +90,7 @@ namespace Norsalio.Common
             {
                 value = "enc:" + Utils.EncryptAES(value);
             }
+            bModified = true;
             // modified
             if (CustomeSettings != null & CustomeSettings[key] != null)
             {
@@ -100,6 +105,7 @@ namespace Norsalio.Common
 
         public void Remove(string key)
         {
+            bModified = true;
             // remove
             if (CustomeSettings[key] != null)
             {
@@ -109,7 +115,8 @@ namespace Norsalio.Common
 
         public string Get(string key, string fallback = "")
         {
-            Reload();
+            if (!bModified)
+                Reload();
             string value = fallback;
             // Read from later change
             if ((CustomeSettings != null) && (CustomeSettings[key] != null))

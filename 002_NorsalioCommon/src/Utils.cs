@@ -46,7 +46,7 @@ namespace Norsalio.Common
 
         public static DialogResult InputBox(string title, string promptText, ref string value)
         {
-            Form form = new Form();
+            using Form form = new Form();
             Label label = new Label();
             TextBox textBox = new TextBox();
             Button buttonOk = new Button();

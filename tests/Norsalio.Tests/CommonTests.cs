@@ -26,6 +26,7 @@ namespace Norsalio.Tests
                 File.WriteAllText(defaultFile, "<configuration><appSettings><add key=\"TestFallback\" value=\"default\" /></appSettings></configuration>");
                 Assert.Equal("default", config.Get("TestFallback"));
                 config.Set("TestFallback", "saved");
+                Assert.Equal("saved", config.Get("TestFallback"));
                 config.Save();
                 Assert.Equal("saved", new Configuration().Get("TestFallback"));
                 config.Remove("TestFallback");

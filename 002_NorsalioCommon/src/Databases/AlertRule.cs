@@ -52,7 +52,8 @@ namespace Norsalio.Common.Databases
         public void UpdateAlertRule(AlertRule rule)
         {
             string cols_vals = 
-                $"AlertRules='{Utils.SQLCmdEncode(rule.AlertRules ?? string.Empty)}'";
+                $"AlertRules='{Utils.SQLCmdEncode(rule.AlertRules ?? string.Empty)}', " +
+                $"Enabled={rule.Enabled}, Threshold={rule.Threshold}, Cooldown={rule.Cooldown}";
             table.UpdateRows(cols_vals, @"RuleName='" + Utils.SQLCmdEncode(rule.RuleName ?? string.Empty) + "'");
         }
         public void UpdateAlertRuleLastNotify(AlertRule rule)

@@ -37,8 +37,8 @@ namespace Norsalio.Common.Databases
         public void Execute(string sqlCmd)
         {
             logger.Trace("sqlCmd: '" + sqlCmd + "'");
-            SQLiteCommand cmd = new SQLiteCommand(sqlCmd, Connection);
-            SQLiteTransaction tran = Connection.BeginTransaction();
+            using SQLiteCommand cmd = new SQLiteCommand(sqlCmd, Connection);
+            using SQLiteTransaction tran = Connection.BeginTransaction();
             try
             {
                 cmd.Transaction = tran;
@@ -57,7 +57,7 @@ namespace Norsalio.Common.Databases
         public DataTable Query(string sqlQuery)
         {
             logger.Trace("sqlCmd: '" + sqlQuery + "'");
-            SQLiteDataAdapter da = new SQLiteDataAdapter(sqlQuery, Connection);
+            using SQLiteDataAdapter da = new SQLiteDataAdapter(sqlQuery, Connection);
             DataTable dt = new DataTable();
             DataSet ds = new DataSet();
             try

@@ -58,7 +58,7 @@ namespace Norsalio.Common.Databases
 
         public DataTable CountEvents(string timestamp = null)
         {
-            return table.ReadRows("EventType, COUNT(*) AS Count", "CAST(Timestamp as INTEGER) >= " + long.Parse(timestamp, NumberStyles.Integer, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture), "EventType");
+            return table.ReadRows("EventType, COUNT(*) AS Count", timestamp == null ? null : "CAST(Timestamp as INTEGER) >= " + long.Parse(timestamp, NumberStyles.Integer, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture), "EventType");
         }
 
         public void PurgeEvent(string timestamp)
