@@ -8,7 +8,7 @@ using System.IO;
 
 namespace System.ServiceProcess
 {
-    internal class ServiceController
+    internal class ServiceController : IDisposable
     {
         private readonly string lockFile;
 
@@ -48,6 +48,8 @@ namespace System.ServiceProcess
             if (pid != 0)
                 Process.Start(new ProcessStartInfo("kill", "-TERM " + pid) { UseShellExecute = false }).WaitForExit();
         }
+
+        public void Dispose() { }
 
         public void WaitForStatus(ServiceControllerStatus desiredStatus, TimeSpan timeout)
         {

@@ -161,7 +161,10 @@ namespace Norsalio.AlertPorter {
             await System.Threading.Tasks.Task.Run(() => {
                 logger.Debug("Restarting service...");
                 if (StopService()) {
-                    if (StartService())
+                    bool bStarted = StartService();
+                    startServiceToolStripMenuItem.Enabled = !bStarted;
+                    stopServiceToolStripMenuItem.Enabled = bStarted;
+                    if (bStarted)
                         MessageBox.Show("All the settings were saved and the underlying service restarted successfully!", "Information", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     else
                         MessageBox.Show("The underlying service restarted failed!", "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
@@ -337,7 +340,7 @@ namespace Norsalio.AlertPorter {
         /// </summary>
         private void timer_ServiceStatus_Tick(object sender, EventArgs e) {
             try {
-                ServiceController sc = new ServiceController(Properties.Settings.Default.AlertPorterServiceName);
+                using ServiceController sc = new ServiceController(Properties.Settings.Default.AlertPorterServiceName);
                 switch (sc.Status) {
                     case ServiceControllerStatus.Running:
                         lbl_ServiceStatus.Text = "RUNNING";

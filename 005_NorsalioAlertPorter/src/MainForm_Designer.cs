@@ -127,7 +127,7 @@ namespace Norsalio.AlertPorter
             this.numUpDw_GCorePortNum.Location = new System.Drawing.Point(109, 77);
             this.numUpDw_GCorePortNum.Margin = new System.Windows.Forms.Padding(4);
             this.numUpDw_GCorePortNum.Maximum = new decimal(new int[] {
-            65536,
+            65535,
             0,
             0,
             0});

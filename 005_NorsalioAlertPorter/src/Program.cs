@@ -29,7 +29,7 @@ namespace Norsalio.AlertPorter
                 if (process.Id != current.Id)
                 {
                     if (System.Reflection.Assembly.GetExecutingAssembly().
-                        Location.Replace("/", "//") == current.MainModule.FileName)
+                        Location.Replace("/", "//") == process.MainModule.FileName)
                     {
                         return process;
                     }
