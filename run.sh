@@ -4,7 +4,7 @@ set -euo pipefail
 ROOT="$(cd "$(dirname "$0")" && pwd)"
 export MONO_IOMAP=all
 export PATH="$ROOT/stubs:$PATH"
-export NORSALIO_SERVICE_EXE="$ROOT/003_NorsalioAlertPorterService/bin/Debug/Norsalio.AlertPorterService.exe"
+export NORSALIO_SERVICE_EXE="$ROOT/Norsalio.AlertPorterService/bin/Debug/Norsalio.AlertPorterService.exe"
 LOCK="${TMPDIR:-/tmp}/Norsalio_AlertPorter_Service.lock"
 # ProgramData folders that an installer makes on Windows (CommonApplicationData is /usr/share under Mono).
 mkdir -p /usr/share/Norsalio/AlertPorter/Images /usr/share/Norsalio/RestServer
@@ -30,8 +30,8 @@ case "${1:-}" in
   stop-service)
     kill -TERM "$(cat "$LOCK")" ;;
   tray)
-    cd "$ROOT/005_NorsalioAlertPorter/bin/Debug" && gui mono Norsalio.AlertPorter.exe ;;
+    cd "$ROOT/Norsalio.AlertPorter/bin/Debug" && gui mono Norsalio.AlertPorter.exe ;;
   example)
-    cd "$ROOT/001_NorsalioRestServer/bin/Debug" && gui mono Norsalio.RestServer.exe ;;
+    cd "$ROOT/Norsalio.RestServer/bin/Debug" && gui mono Norsalio.RestServer.exe ;;
   *) echo "usage: $0 test|stubs|service|stop-service|tray|example"; exit 2 ;;
 esac

@@ -171,7 +171,7 @@ namespace Norsalio.Tests
             var output = new StringBuilder();
             var tray = Process.Start(new ProcessStartInfo("mono", "Norsalio.AlertPorter.exe")
             {
-                WorkingDirectory = StandIns.Root + "/005_NorsalioAlertPorter/bin/Debug",
+                WorkingDirectory = StandIns.Root + "/Norsalio.AlertPorter/bin/Debug",
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
             });
