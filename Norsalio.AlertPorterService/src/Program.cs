@@ -92,7 +92,7 @@ namespace Norsalio.AlertPorterService
         /// <summary>
         /// 清除任何使用中的資源。
         /// </summary>
-        /// <param name="disposing">如果應該處置229受控資源則為 true，否則為 false。</param>
+        /// <param name="disposing">如果應該處置受控資源則為 true，否則為 false。</param>
         protected override void Dispose(bool disposing)
         {
             if (disposing && (components != null))
@@ -253,7 +253,7 @@ namespace Norsalio.AlertPorterService
         /// <summary>
         /// 清除任何使用中的資源。
         /// </summary>
-        /// <param name="disposing">如果應該處置229受控資源則為 true，否則為 false。</param>
+        /// <param name="disposing">如果應該處置受控資源則為 true，否則為 false。</param>
         protected override void Dispose(bool disposing)
         {
             if (disposing && (components != null))
@@ -350,7 +350,7 @@ namespace Norsalio.AlertPorterService
             logger.Debug($"On alert {name} from {cn} to G-Core event {gEventId}, on {t}, {altImgUrl}");
             logger.Debug($"tagA: {tagA}, tagB: {tagB}, tagC: {tagC}, tagD: {tagD}");
             string body = new StreamReader(data).ReadToEnd();
-            logger.Debug("Data: " + (body));
+            logger.Debug("Data: " + body);
 
 
             if (string.IsNullOrWhiteSpace(cn))
@@ -373,7 +373,7 @@ namespace Norsalio.AlertPorterService
                     Source = currentRemoteIp,
                     Content = $"A test alert '{name}' is received from Vaidio server.",
                     Metadata = new Newtonsoft.Json.Linq.JObject { { "imgUrl", "" } },
-                }; ;
+                };
                 SendNotification(evRecord);
                 return new ResponseBody { Result = true, Message = "Succeeded." };
             }
@@ -406,10 +406,10 @@ namespace Norsalio.AlertPorterService
             // Send G-Core events
             try
             {
-                var bResult = gcoreClient.FeedImage(gFeedChannel, record);
-                if (bResult != HttpStatusCode.OK)
+                var status = gcoreClient.FeedImage(gFeedChannel, record);
+                if (status != HttpStatusCode.OK)
                 {
-                    logger.Error($"G-Core image feed answered {bResult}.");
+                    logger.Error($"G-Core image feed answered {status}.");
                     bSucceeded = false;
                 }
             }
@@ -421,10 +421,10 @@ namespace Norsalio.AlertPorterService
             
             try
             {
-                var bResult = gcoreClient.StartEventByActionEx(gEventId, record);
-                if (bResult != HttpStatusCode.OK)
+                var status = gcoreClient.StartEventByActionEx(gEventId, record);
+                if (status != HttpStatusCode.OK)
                 {
-                    logger.Error($"G-Core event start answered {bResult}.");
+                    logger.Error($"G-Core event start answered {status}.");
                     bSucceeded = false;
                 }
             }
@@ -503,7 +503,7 @@ namespace Norsalio.AlertPorterService
         
         private void DownloadFile(EventRecord evRecord)
         {
-            Uri uri = new Uri(((string)(evRecord.Metadata["imgUrl"])));
+            Uri uri = new Uri((string)evRecord.Metadata["imgUrl"]);
             var filename = Path.Combine(Utils.GetProgramDataPath(), "Images/" + uri.Segments.Last());
 
             bool retry = true;
@@ -540,7 +540,7 @@ namespace Norsalio.AlertPorterService
 
         public static void DoEventPurge(int period)
         {
-            Logger logger1 = new Logger("RestServer");
+            Logger purgeLogger = new Logger("RestServer");
             DateTime dt = DateTime.SpecifyKind(DateTime.Today.AddDays(period * (-1)), DateTimeKind.Local);
             DateTimeOffset dto = dt;
 
@@ -549,30 +549,30 @@ namespace Norsalio.AlertPorterService
             EventOutTable eventOutTable = new EventOutTable();
             var evTable = eventTable.ReadEvents($"CAST(Timestamp as INTEGER) <= {timestamp}");
 
-            logger1.Info($"Purging {evTable.Rows.Count} records before {dt}");
+            purgeLogger.Info($"Purging {evTable.Rows.Count} records before {dt}");
             foreach (DataRow row in evTable.Rows)
             {
                 string imageFile = null;
-                string tumbFile = null;
+                string thumbFile = null;
                 try
                 {
                     var metadata = Newtonsoft.Json.Linq.JObject.Parse(row["Metadata"].ToString());   
                     Uri uri = new Uri(metadata.ContainsKey("imgUrl") ? metadata["imgUrl"].ToString() : null);
                     // delete event image on server disk
                     imageFile = Path.Combine(Utils.GetProgramDataPath(), "Images/" + uri.Segments.Last());
-                    tumbFile = Path.Combine(Utils.GetProgramDataPath(), "Images/" + uri.Segments.Last() + ".thumb");
+                    thumbFile = Path.Combine(Utils.GetProgramDataPath(), "Images/" + uri.Segments.Last() + ".thumb");
                     if (File.Exists(imageFile))
                     {
                         File.Delete(imageFile);
                     }
-                    if (File.Exists(tumbFile))
+                    if (File.Exists(thumbFile))
                     {
-                        File.Delete(tumbFile);
+                        File.Delete(thumbFile);
                     }
                 }
                 catch (Exception ex)
                 {
-                    logger1.Warn("Failed to delete file " + imageFile + ".\n " + ex.Message);
+                    purgeLogger.Warn("Failed to delete file " + imageFile + ".\n " + ex.Message);
                 }
             }
             eventTable.PurgeEvent(timestamp.ToString());
