@@ -8,12 +8,12 @@ namespace Norsalio.Common
 {
     public class Configuration
     {
-        internal System.Configuration.Configuration AssmeblyConfigFile;
+        internal System.Configuration.Configuration AssemblyConfigFile;
         internal System.Configuration.Configuration AppConfigFile;
         internal System.Configuration.Configuration CustomConfigFile;
 
         internal KeyValueConfigurationCollection AppSettings;
-        internal KeyValueConfigurationCollection CustomeSettings;
+        internal KeyValueConfigurationCollection CustomSettings;
         internal SettingElementCollection AssemblySettings;
         internal Assembly CallingAssembly;
         // Set, SetEnc and Remove make changes that only Save writes; until then Get does not reload.
@@ -41,8 +41,8 @@ namespace Norsalio.Common
             if (File.Exists(assemblyXmlFilename))
             {
                 ExeConfigurationFileMap fileMap = new ExeConfigurationFileMap() { ExeConfigFilename = assemblyXmlFilename };
-                AssmeblyConfigFile = ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None);
-                AssemblySettings = ((ClientSettingsSection)AssmeblyConfigFile.GetSectionGroup("applicationSettings")?.Sections[0])?.Settings;
+                AssemblyConfigFile = ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None);
+                AssemblySettings = ((ClientSettingsSection)AssemblyConfigFile.GetSectionGroup("applicationSettings")?.Sections[0])?.Settings;
             }
 
             // Read App.config.default
@@ -57,7 +57,7 @@ namespace Norsalio.Common
             // Read App.config
             ExeConfigurationFileMap configMap = new ExeConfigurationFileMap() { ExeConfigFilename = appDataFile };
             CustomConfigFile = ConfigurationManager.OpenMappedExeConfiguration(configMap, ConfigurationUserLevel.None);
-            CustomeSettings = CustomConfigFile.AppSettings?.Settings;
+            CustomSettings = CustomConfigFile.AppSettings?.Settings;
         }
 
         public void Save()
@@ -73,14 +73,14 @@ namespace Norsalio.Common
         {
             bModified = true;
             // modified
-            if (CustomeSettings != null & CustomeSettings[key] != null)
+            if (CustomSettings != null & CustomSettings[key] != null)
             {
-                CustomeSettings[key].Value = value;
+                CustomSettings[key].Value = value;
             }
             // add 
             else
             {
-                CustomeSettings.Add(key, value);
+                CustomSettings.Add(key, value);
             }
         }
 
@@ -92,14 +92,14 @@ namespace Norsalio.Common
             }
             bModified = true;
             // modified
-            if (CustomeSettings != null & CustomeSettings[key] != null)
+            if (CustomSettings != null & CustomSettings[key] != null)
             {
-                CustomeSettings[key].Value = value;
+                CustomSettings[key].Value = value;
             }
             // add 
             else
             {
-                CustomeSettings.Add(key, value);
+                CustomSettings.Add(key, value);
             }
         }
 
@@ -107,9 +107,9 @@ namespace Norsalio.Common
         {
             bModified = true;
             // remove
-            if (CustomeSettings[key] != null)
+            if (CustomSettings[key] != null)
             {
-                CustomeSettings.Remove(key);
+                CustomSettings.Remove(key);
             }
         }
 
@@ -119,9 +119,9 @@ namespace Norsalio.Common
                 Reload();
             string value = fallback;
             // Read from later change
-            if ((CustomeSettings != null) && (CustomeSettings[key] != null))
+            if ((CustomSettings != null) && (CustomSettings[key] != null))
             {
-                return CustomeSettings[key].Value;
+                return CustomSettings[key].Value;
             }
             // Read from previous change
             if ((AppSettings != null) && (AppSettings[key] != null))

@@ -33,8 +33,7 @@ namespace Norsalio.Common.Databases
 
         public DataTable ReadAlertRules(string condition = null)
         {
-            DataTable dtEntrance = table.ReadRows(@"RuleId, RuleName, AlertRules, Enabled, Threshold, Cooldown, LastNotify", condition);
-            return dtEntrance;
+            return table.ReadRows(@"RuleId, RuleName, AlertRules, Enabled, Threshold, Cooldown, LastNotify", condition);
         }
 
         public void AddAlertRule(AlertRule rule)

@@ -32,8 +32,7 @@ namespace Norsalio.Common.Databases
 
         public DataTable ReadEntrance(string condition=null)
         {
-            DataTable dtEntrance = table.ReadRows(@"EntranceId, MacName, AmcName, InReaderName, InCameraName, OutReaderName, OutCameraName", condition);
-            return dtEntrance;
+            return table.ReadRows(@"EntranceId, MacName, AmcName, InReaderName, InCameraName, OutReaderName, OutCameraName", condition);
         }
 
         public void AddEntrance(Entrance entrance)

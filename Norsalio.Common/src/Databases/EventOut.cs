@@ -2,7 +2,6 @@ using Newtonsoft.Json.Linq;
 using System.Data;
 using System.Globalization;
 using System.Reflection;
-using System.Runtime.Remoting.Metadata;
 
 namespace Norsalio.Common.Databases
 {

@@ -18,8 +18,8 @@ namespace Norsalio.Common.Databases
         public void Open()
         {
             string countTableCmd = "SELECT count(*) as Count FROM sqlite_master WHERE type='table' AND name='" + TableName + "';";
-            int bCountTable = int.Parse(DB.Query(countTableCmd).Rows[0]["Count"].ToString());
-            if (bCountTable == 0)
+            int tableCount = int.Parse(DB.Query(countTableCmd).Rows[0]["Count"].ToString());
+            if (tableCount == 0)
             {
                 logger.Info($"Table " + TableName + " not exist. Create it.");
                 CreateTable();
