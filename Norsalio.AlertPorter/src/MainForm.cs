@@ -104,14 +104,12 @@ namespace Norsalio.AlertPorter {
 
             // Only top-level controls are disabled here. Their child controls follow their group
             // box while the request is running.
-            foreach (Control tb in Controls) {
-                tb.Enabled = false;
+            foreach (Control control in Controls) {
+                control.Enabled = false;
             }
 
             lbl_TestGCoreResult.Text = "Waiting...";
-            var statusCode = System.Net.HttpStatusCode.OK;
-            (var code, var content) = await ((RestClient)gcoreClient).Login(txtBox_GCoreHostName.Text, numUpDw_GCorePortNum.Value.ToString(), true, txtBox_GCoreUserName.Text, txtBox_GCorePassword.Text);
-            statusCode = code;
+            (var statusCode, var content) = await gcoreClient.Login(txtBox_GCoreHostName.Text, numUpDw_GCorePortNum.Value.ToString(), true, txtBox_GCoreUserName.Text, txtBox_GCorePassword.Text);
 
             logger.Trace(string.Format("GCore Login: {0}", statusCode));
             if (statusCode != System.Net.HttpStatusCode.OK) {
@@ -122,8 +120,8 @@ namespace Norsalio.AlertPorter {
                 lbl_TestGCoreResult.Text = "Connection tested good!";
             }
 
-            foreach (Control tb in Controls) {
-                tb.Enabled = true;
+            foreach (Control control in Controls) {
+                control.Enabled = true;
             }
         }
 
